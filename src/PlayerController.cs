@@ -152,7 +152,7 @@ public class PlayerController : MonoBehaviour
 
         m_GamepadVibrator = gameObject.GetComponent<GamepadVibrator>();
 
-        Cursor.lockState = CursorLockMode.Locked;
+        Cursor.lockState = CursorLockMode.Confined;
     }
 
     // Update is called once per frame

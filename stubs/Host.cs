@@ -155,7 +155,8 @@ namespace UnityEngine
     public enum CursorLockMode
     {
         None = 0,
-        Locked
+        Locked,
+        Confined
     }
 
     public static class Cursor

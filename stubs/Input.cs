@@ -21,7 +21,27 @@ namespace UnityEngine
     {
         public static readonly HashSet<KeyCode> heldKeys = new HashSet<KeyCode>();
         public static readonly HashSet<int> heldMouseButtons = new HashSet<int>();
-        public static Vector3 mousePosition;
+        static Vector3 m_vecMousePosition;
+
+        /// <summary>
+        /// Where the pointer is; a locked cursor stays at the centre of the view.
+        /// </summary>
+        public static Vector3 mousePosition
+        {
+            get
+            {
+                Camera camera = Camera.main;
+                if (Cursor.lockState == CursorLockMode.Locked && camera != null)
+                {
+                    return new Vector3(camera.pixelWidth * 0.5f, camera.pixelHeight * 0.5f, 0.0f);
+                }
+                return m_vecMousePosition;
+            }
+            set
+            {
+                m_vecMousePosition = value;
+            }
+        }
 
         static HashSet<KeyCode> m_LastKeys = new HashSet<KeyCode>();
 

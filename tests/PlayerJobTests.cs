@@ -211,11 +211,11 @@ public class PlayerJobTests
     }
 
     [Fact]
-    public void CursorIsLockedAndHiddenOnlyWithAGamepad()
+    public void CursorIsConfinedAndHiddenOnlyWithAGamepad()
     {
         m_Player = Level.Build();
         Play("1");
-        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        Assert.Equal(CursorLockMode.Confined, Cursor.lockState);
         Assert.True(Cursor.visible);
         m_Player = Level.Build("gamepad");
         Play("1");
